@@ -67,11 +67,11 @@ namespace SelbeRix.Common.Printer
 					{
 						case 1:
 							drivers[i - 1] = new DriverInfo1(p);
-							p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize);
+							p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize);
 							break;
 						case 2:
 							drivers[i - 1] = new DriverInfo2(p);
-							p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 6);
+							p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 6);
 							break;
 						default:
 							return null;
@@ -105,27 +105,27 @@ namespace SelbeRix.Common.Printer
 						{
 							case 1:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo1(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize);
 								break;
 							case 2:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo2(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 6);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 6);
 								break;
 							case 3:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo3(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 10);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 10);
 								break;
 							case 4:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo4(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 11);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 11);
 								break;
 							case 5:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo5(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 9);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 9);
 								break;
 							case 6:
 								this._collection.Add(Marshal.PtrToStringUni(p2), new DriverInfo6(p));
-								p = new IntPtr(handle.ToInt32() + i * base.IntPtrSize * 20);
+								p = new IntPtr(handle.ToInt64() + i * base.IntPtrSize * 20);
 								break;
 							default:
 								return null;
