@@ -5,7 +5,7 @@ using System.Threading;
 using SelbeRix.Common.Printer;
 using Xunit;
 
-// Runs against the CUPS queues that .ci/run adds: Office (the default) and Draft.
+// Runs against the CUPS queues that .ci/run adds: Office (the default) and Draft, of another driver.
 public class PrinterTests : IDisposable
 {
     static string Run(string command, string arguments)
@@ -59,9 +59,9 @@ public class PrinterTests : IDisposable
     {
         SafePrinterHandle printer = new PrintComponent("Office").Printer;
         Assert.Equal("Generic PostScript Printer", printer.DriverInfo1.ToString());
-        Assert.EndsWith(".ppd", printer.DriverInfo2.ToString());
-        Assert.EndsWith(".ppd", printer.DriverInfo3.ToString());
-        Assert.EndsWith(".ppd", printer.DriverInfo4.ToString());
+        Assert.Equal("/etc/cups/ppd/Office.ppd", printer.DriverInfo2.ToString());
+        Assert.Equal("/etc/cups/ppd/Office.ppd", printer.DriverInfo3.ToString());
+        Assert.Equal("/etc/cups/ppd/Office.ppd", printer.DriverInfo4.ToString());
         Assert.Equal(3, printer.DriverInfo5.Version);
         Assert.Equal("Generic PostScript Printer", printer.DriverInfo5.Name);
         Assert.Equal(printer.DriverInfo5.DriverPath, printer.DriverInfo5.DataFile);
@@ -88,6 +88,7 @@ public class PrinterTests : IDisposable
         printer.PrinterName = "Draft";
         Assert.Equal("Draft", printer.PrinterInfo4.PrinterName4);
         Assert.Equal("Draft", printer.PrinterName);
+        Assert.Equal("Generic PCL Laser Printer", printer.DriverInfo6.Name);
         Assert.Contains("A4", new PaperSizeConverter().GetStandardValues(null).Cast<string>());
 
         printer.PrinterName = "NoSuchPrinter";
