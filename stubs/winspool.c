@@ -101,6 +101,16 @@ static void ppd_path(char *path, size_t size, const char *queue)
     snprintf(path, size, "%s/ppd/%s.ppd", getenv("CUPS_SERVERROOT") ? getenv("CUPS_SERVERROOT") : "/etc/cups", queue);
 }
 
+/* PRINTER_ATTRIBUTE_LOCAL, with DEFAULT and SHARED where they apply. */
+static int attributes_of(cups_dest_t *d)
+{
+    cups_dest_t *def = cupsGetNamedDest(CUPS_HTTP_DEFAULT, NULL, NULL);
+    const char *shared = opt(d, "printer-is-shared");
+    int attributes = 0x40 | (def && !strcmp(def->name, d->name) ? 0x4 : 0) | (shared && !strcmp(shared, "true") ? 0x8 : 0);
+    cupsFreeDests(def ? 1 : 0, def);
+    return attributes;
+}
+
 static int status_of(cups_dest_t *d)
 {
     const char *state = opt(d, "printer-state");
@@ -201,19 +211,13 @@ int GetPrinterW(printer_t *p, DWORD level, char *buf, DWORD cb, DWORD *needed)
 {
     static const int slots[] = { 0, 4, 21, 0, 3, 5, 1 };
     out_t o = { buf, buf ? cb : 0, 0 };
-    cups_dest_t *d, *def;
-    const char *shared;
+    cups_dest_t *d;
     char description[1024];
-    int attributes, jobs;
+    int jobs;
     cups_job_t *list;
     *needed = 0;
     if (level > 6 || !slots[level]) { errno = 124; return 0; } /* ERROR_INVALID_LEVEL */
     if (!(d = cupsGetNamedDest(CUPS_HTTP_DEFAULT, p->name, NULL))) { errno = 1801; return 0; }
-    def = cupsGetNamedDest(CUPS_HTTP_DEFAULT, NULL, NULL);
-    shared = opt(d, "printer-is-shared");
-    /* PRINTER_ATTRIBUTE_LOCAL, DEFAULT, SHARED */
-    attributes = 0x40 | (def && !strcmp(def->name, d->name) ? 0x4 : 0) | (shared && !strcmp(shared, "true") ? 0x8 : 0);
-    cupsFreeDests(def ? 1 : 0, def);
     reserve(&o, slots[level]);
     switch (level) {
     case 1:
@@ -229,7 +233,7 @@ int GetPrinterW(printer_t *p, DWORD level, char *buf, DWORD cb, DWORD *needed)
         put_str(&o, 4, opt(d, "printer-make-and-model"));
         put_str(&o, 5, opt(d, "printer-info"));
         put_str(&o, 6, opt(d, "printer-location"));
-        put_num(&o, 13, attributes, 4);
+        put_num(&o, 13, attributes_of(d), 4);
         put_num(&o, 18, status_of(d), 4);
         jobs = cupsGetJobs2(CUPS_HTTP_DEFAULT, &list, d->name, 0, CUPS_WHICHJOBS_ACTIVE);
         cupsFreeJobs(jobs, list);
@@ -237,12 +241,12 @@ int GetPrinterW(printer_t *p, DWORD level, char *buf, DWORD cb, DWORD *needed)
         break;
     case 4:
         put_str(&o, 0, d->name);
-        put_num(&o, 2, attributes, 4);
+        put_num(&o, 2, attributes_of(d), 4);
         break;
     case 5:
         put_str(&o, 0, d->name);
         put_str(&o, 1, opt(d, "device-uri"));
-        put_num(&o, 2, attributes, 4);
+        put_num(&o, 2, attributes_of(d), 4);
         break;
     case 6:
         put_num(&o, 0, status_of(d), 4);
@@ -356,9 +360,10 @@ int FindClosePrinterChangeNotification(change_t *c)
     return 1;
 }
 
-static int changed(change_t *c, snapshot_t *now)
+/* Counts the entries that a notification of the change from what was seen to now holds. */
+static int changes(change_t *c, snapshot_t *now)
 {
-    return now->status != c->seen.status || job_changes(now, &c->seen, 0, NULL, NULL) || job_changes(&c->seen, now, 1, NULL, NULL);
+    return (now->status != c->seen.status) + job_changes(now, &c->seen, 0, NULL, NULL) + job_changes(&c->seen, now, 1, NULL, NULL);
 }
 
 DWORD WaitForSingleObject(change_t *c, DWORD milliseconds)
@@ -369,7 +374,7 @@ DWORD WaitForSingleObject(change_t *c, DWORD milliseconds)
     for (;;) {
         int differs;
         snap(c->printer->name, &now);
-        differs = changed(c, &now);
+        differs = changes(c, &now);
         free(now.jobs);
         if (differs) return 0; /* WAIT_OBJECT_0 */
         clock_gettime(CLOCK_MONOTONIC, &t);
@@ -384,7 +389,7 @@ int FindNextPrinterChangeNotification(change_t *c, DWORD *change, void *options,
     snapshot_t now;
     int n;
     snap(c->printer->name, &now);
-    n = (now.status != c->seen.status) + job_changes(&now, &c->seen, 0, NULL, NULL) + job_changes(&c->seen, &now, 1, NULL, NULL);
+    n = changes(c, &now);
     *change = 0;
     *info = calloc(1, sizeof(notify_info_t) + n * sizeof(notify_data_t));
     (*info)->Version = 2;

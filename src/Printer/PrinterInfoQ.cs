@@ -15,9 +15,10 @@ namespace SelbeRix.Common.Printer
         {
             PrinterSettings settings = new PrinterSettings();
             settings.PrinterName = info.PrinterName;
-            _paperNames = new string[settings.PaperSizes.Count];
+            PrinterSettings.PaperSizeCollection sizes = settings.PaperSizes;
+            _paperNames = new string[sizes.Count];
             for (int i = 0; i < _paperNames.Length; i++)
-                _paperNames[i] = settings.PaperSizes[i].PaperName;
+                _paperNames[i] = sizes[i].PaperName;
         }
 
         override public string ToString()
