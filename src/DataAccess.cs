@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 
 namespace SelbeRix.Common
 {
@@ -195,7 +196,7 @@ namespace SelbeRix.Common
         #region SQL语句辅助方法D
         public string SQLQC(float fData)
         {
-            return fData.ToString() + ",";
+            return fData.ToString(CultureInfo.InvariantCulture) + ",";
         }
         #endregion
 

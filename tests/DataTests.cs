@@ -1,6 +1,7 @@
 extern alias common;
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using SelbeRix.Common;
 using Xunit;
@@ -111,7 +112,16 @@ public class DataTests
         Assert.Equal("O'Brien", _data.QuerySql("SELECT UserName FROM Users WHERE UserId = " + _data.SQLQ(1)).Tables[0].Rows[0][0]);
         Assert.Equal("pw", _data.QuerySql("SELECT LoginPassword FROM Users WHERE UserName = ?", new OleDbParameter("@u", "O'Brien")).Tables[0].Rows[0][0]);
         Assert.Equal("1,", _data.SQLQC(1));
-        Assert.Equal(1.5f.ToString() + ",", _data.SQLQC(1.5f));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("1.5,", _data.SQLQC(1.5f));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
