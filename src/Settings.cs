@@ -31,8 +31,8 @@ namespace SelbeRix.Common
         {
             try
             {
-                _sConfigureFilePath = fileName;
-                _xDoc.Load(Application.StartupPath + "\\" + fileName);
+                _sConfigureFilePath = Application.StartupPath + "\\" + fileName;
+                _xDoc.Load(_sConfigureFilePath);
             }
             catch
             {
@@ -41,8 +41,9 @@ namespace SelbeRix.Common
 
         public Settings(string fileName, bool isLoadFileContent)
         {
-            // Reads the given path as UTF-8 and lets open or parse errors propagate. Saves still
-            // go to the default file path.
+            // Reads the given path as UTF-8 and lets open or parse errors propagate. Saves go back
+            // to the same path.
+            _sConfigureFilePath = fileName;
             FileStream stream = File.Open(fileName, FileMode.Open);
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
             {

@@ -33,7 +33,7 @@ public class SettingsTests
     {
         string path = Path.Combine(Dir, "Printers.xml"), settingsPath = Path.Combine(Dir, "Settings.xml"), saved = File.ReadAllText(settingsPath);
         File.WriteAllText(path, "<root><Printer ID='1'><Name>Office</Name></Printer><Printer ID='2'><Name>打印机</Name></Printer></root>");
-        Environment.CurrentDirectory = Dir;
+        Environment.CurrentDirectory = Path.GetTempPath();
         try
         {
             Settings settings = new Settings("Printers.xml");
@@ -46,6 +46,8 @@ public class SettingsTests
             Settings reread = new Settings(path, true);
             Assert.Equal("Draft", reread.GetIdNodeValue("1", "Name", "Printer"));
             Assert.Equal("打印机", reread.GetIdNodeValue("2", "Name", "Printer"));
+            Assert.True(reread.SetIdNodeValue("2", "Name", "Label", "Printer"));
+            Assert.Equal("Label", new Settings(path, true).GetIdNodeValue("2", "Name", "Printer"));
             Assert.Throws<Exception>(() => new Settings("NoSuchFile.xml").GetNodeValue("DATA_BASE"));
             Assert.Throws<FileNotFoundException>(() => new Settings(Path.Combine(Dir, "NoSuchFile.xml"), true));
         }
