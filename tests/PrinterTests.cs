@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using SelbeRix.Common.Printer;
 using Xunit;
@@ -75,6 +76,18 @@ public class PrinterTests : IDisposable
         Assert.Equal("Generic", info8.ManufacterName);
         Assert.Equal("CUPS", info8.ToString());
         Assert.Equal("Unknown", info8.MinInboxDriverVerDate);
+
+        long version = (10L << 48) | (19041L << 16) | 1;
+        IntPtr buffer = Marshal.AllocHGlobal(30 * IntPtr.Size);
+        try
+        {
+            Marshal.WriteInt64(buffer, 28 * IntPtr.Size, version);
+            Assert.Equal(version.ToString(), new DriverInfo8(buffer).MinInboxDriverVerVersion);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(buffer);
+        }
     }
 
     [Fact]

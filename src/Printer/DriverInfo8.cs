@@ -139,11 +139,11 @@ namespace SelbeRix.Common.Printer
         {
             get
             {
-                // Field 29 also goes through the zero check and is formatted as a short date, like
-                // the two date fields above.
-                long fileTimeVal = GetLongField(29);
-                if (fileTimeVal == 0) return "Unknown";
-                else return DateTime.FromFileTimeUtc(fileTimeVal).ToShortDateString();
+                // Field 28, after the date's two, holds the 64-bit version number. Zero gives
+                // "Unknown"; any other value is shown as the number.
+                long versionVal = GetLongField(28);
+                if (versionVal == 0) return "Unknown";
+                else return versionVal.ToString();
             }
         }
     }

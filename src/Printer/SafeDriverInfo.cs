@@ -30,12 +30,11 @@ namespace SelbeRix.Common.Printer
             {
                 AllocMem();
                 ret = Static.GetPrinterDriver(PrinterHandle, IntPtr.Zero, Level, handle, Size, out BytesNeeded);
-                // The retry passes handle and Size again after AllocMem. For level 8 this message
-                // reads "DriverInfo8 Error". A failure that reports zero bytes needed ends the
-                // method without an exception.
-                if ((!ret) && (BytesNeeded > 0))
-                    throw new Win32Exception("DriverInfo" + Level.ToString(CultureInfo.InvariantCulture) + " Error");
             }
+            // The retry passes handle and Size again after AllocMem. For level 8 this message
+            // reads "DriverInfo8 Error". A failure that reports zero bytes needed throws as well.
+            if (!ret)
+                throw new Win32Exception("DriverInfo" + Level.ToString(CultureInfo.InvariantCulture) + " Error");
         }
     }
 }
