@@ -15,12 +15,12 @@ namespace SelbeRix.Common
             _dataaccess = new DataAccess(_setting.GetNodeValue("DATA_BASE"));
         }
 
-        public DataSet Login(string loginNo, string loginName)
+        public DataSet Login(string loginNo, string loginPassword)
         {
             string selectSql = "select * from Users where LoginNo= ? ";
             selectSql += " And LoginPassword= ? ";
 
-            return _dataaccess.QuerySql(selectSql, new OleDbParameter("@LoginNo", loginNo), new OleDbParameter("@LoginPassword", loginName));
+            return _dataaccess.QuerySql(selectSql, new OleDbParameter("@LoginNo", loginNo), new OleDbParameter("@LoginPassword", loginPassword));
         }
 
         public DataSet QueryArchives(string dept, string type, string sdate, string edate, string person, string key, string project)
