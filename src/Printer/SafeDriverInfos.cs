@@ -40,13 +40,13 @@ namespace SelbeRix.Common.Printer
 		protected override void RefreshInfo()
 		{
 			this._collection = null;
-			bool ok = global::SelbeRix.Common.Printer.Static.EnumPrinterDrivers(_servername, null, Level, base.handle, Size, out BytesNeeded, out recordcount) || BytesNeeded <= 0;
+			bool ok = Static.EnumPrinterDrivers(_servername, null, Level, handle, Size, out BytesNeeded, out recordcount) || BytesNeeded <= 0;
 			if (!ok)
 			{
 				AllocMem();
-				ok = global::SelbeRix.Common.Printer.Static.EnumPrinterDrivers(_servername, null, Level, base.handle, Size, out BytesNeeded, out recordcount);
+				ok = Static.EnumPrinterDrivers(_servername, null, Level, handle, Size, out BytesNeeded, out recordcount);
 				if (!ok)
-					throw new System.ComponentModel.Win32Exception("DriverInfo" + Level.ToString(System.Globalization.CultureInfo.InvariantCulture) + " Error");
+					throw new Win32Exception("DriverInfo" + Level.ToString(System.Globalization.CultureInfo.InvariantCulture) + " Error");
 			}
 		}
 
