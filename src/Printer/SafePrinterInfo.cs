@@ -151,9 +151,8 @@ namespace SelbeRix.Common.Printer
         {
             get
             {
-                // With an empty buffer, a fixed status code is returned instead of reading field
-                // 0.
-                if (this.Size == 0) return new qPrinterStatus(8388608);
+                // With an empty buffer, the status is ServerUnknown instead of field 0.
+                if (this.Size == 0) return new qPrinterStatus((int)qPrinterStatus.Flags.ServerUnknown);
                 else return new qPrinterStatus(GetIntField(0));
             }
          }

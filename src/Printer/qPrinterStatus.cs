@@ -7,7 +7,7 @@ namespace SelbeRix.Common.Printer
     public sealed class qPrinterStatus
     {
         [Flags]
-        private enum Flags
+        internal enum Flags
         {
             Ready = 0, Paused = 0x1, Error = 0x2, PendingDeletion = 0x4, PaperJam = 0x8, PaperOut = 0x10,
             ManualFeed = 0x20, PaperProblem = 0x40, Offline = 0x80, IoActive = 0x100, Busy = 0x200, Printing = 0x400,
